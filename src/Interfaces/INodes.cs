@@ -1,0 +1,10 @@
+namespace GenerativeDesign.Dynamo.Interfaces
+{
+    public interface IGate
+    {
+    }
+
+    public interface IRemember
+    {
+    }
+}
